@@ -1,0 +1,13 @@
+using Nop.Core.Caching;
+
+namespace MelveVo.Plugin.Misc.CheckOrderStatus.Infrastructure.Cache;
+
+/// <summary>
+/// Model cache event consumer
+/// </summary>
+public class ModelCacheEventConsumer
+{
+    public const string THEMES_PATH = "MelveVo.Themes_Path-{0}-{1}";
+
+    public static CacheKey THEMES_PATH_CacheKey => new CacheKey("MelveVo.Themes_Path-{0}-{1}");
+}
