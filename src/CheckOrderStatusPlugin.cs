@@ -1,26 +1,23 @@
 using MelveVo.Plugin.Misc.CheckOrderStatus.Components;
 using Microsoft.AspNetCore.Http;
-using Newtonsoft.Json.Converters;
+using Nop.Core;
 using Nop.Core.Domain.Messages;
 using Nop.Core.Infrastructure;
 using Nop.Services.Cms;
 using Nop.Services.Common;
 using Nop.Services.Configuration;
 using Nop.Services.Events;
-using Nop.Services.Helpers;
 using Nop.Services.Plugins;
 using Nop.Services.Stores;
-using Nop.Services.Topics;
 using Nop.Services.Messages;
 using Nop.Web.Framework;
-using Nop.Web.Framework.Infrastructure.Extensions;
 
 namespace MelveVo.Plugin.Misc.CheckOrderStatus;
 
 /// <summary>
 /// Represents the plugin implementation
 /// </summary>
-public class CheckOrderStatusPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
+public partial class CheckOrderStatusPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
 {
     #region Fields
 
@@ -45,7 +42,7 @@ public class CheckOrderStatusPlugin : BasePlugin, IMiscPlugin, IWidgetPlugin
     /// </summary>
     public override string GetConfigurationPageUrl()
     {
-        return $"{_webHelper.GetStoreLocation()}Admin/PayPalReportSales/Configure";
+        return $"{_webHelper.GetStoreLocation()}{CheckOrderStatusDefaults.ConfigurationRouteName}";
     }
 
     #region IWidgetPlugin

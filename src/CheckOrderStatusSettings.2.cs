@@ -5,13 +5,8 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus
     /// <summary>
     /// Settings
     /// </summary>
-    public class CheckOrderStatusSettings : ISettings
+    public partial class CheckOrderStatusSettings : ISettings
     {
-        /// <summary>
-        /// Gets or sets a value indicating whether to 'Enabled'?
-        /// </summary>
-        public bool Enabled { get; set; }
-
         /// <summary>
         /// Gets or sets a value indicating whether to 'Include in top menu'?
         /// </summary>
@@ -32,15 +27,6 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus
         /// </summary>
         public bool IncludeInFooterColumn3 { get; set; }
 
-        /// <summary>
-        /// Gets or sets a value indicating whether to 'WidgetZones'?
-        /// </summary>
-        public string WidgetZones { get; set; }
-
-        public bool ShowCaptcha { get; set; }
         public bool SimpleModeForRegisteredCustomers { get; set; }
-        public bool showDebugInfo { get; set; }
-        public string SerialNumber { get; set; }
-        public int Version { get; set; }
     }
 }

@@ -2,7 +2,7 @@ using Nop.Core.Configuration;
 
 namespace MelveVo.Plugin.Misc.CheckOrderStatus;
 
-public class CheckOrderStatusSettings : ISettings
+public partial class CheckOrderStatusSettings : ISettings
 {
     /// <summary>
     ///     Gets or sets a value determine whether plugin is enabled.

@@ -17,9 +17,9 @@ public class ResolveViewPathHelper
     /// <returns></returns>
     public static async Task<string> GetViewPathAsync(string viewname)
     {
-        //如果是.html前后缀补全
-        if(!viewname.EndsWith(".html", StringComparison.InvariantCultureIgnoreCase))
-            viewname += ".html";
+        //如果不是.cshtml后缀则补全
+        if(!viewname.EndsWith(".cshtml", StringComparison.InvariantCultureIgnoreCase))
+            viewname += ".cshtml";
          
         return await GetThemesPathAsync(viewname);
     }

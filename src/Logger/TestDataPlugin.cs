@@ -7,7 +7,6 @@ using Nop.Core.Infrastructure;
 using Nop.Services.Configuration;
 using Nop.Services.Localization;
 using Nop.Services.Stores;
-using Nop.Web.Framework.Themes;
 using System.Text;
 
 namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
@@ -20,6 +19,8 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
 
         public bool IsExpired;
         public string ErrorMessage = "";
+        private DateTime? _trialPeriodEnd;
+        private string _renewError = "";
 
 
         public TestDataPlugin()
@@ -34,6 +35,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
             IsRegisted = false;
             IsExpired = false;
             ErrorMessage = "";
+            _trialPeriodEnd = null;
 
 
 
@@ -42,7 +44,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
                 return;
             
             string licCodeDb = await settingService.GetSettingByKeyAsync<string>(
-                PluginLog.SystemName3,
+                $"{nameof(CheckOrderStatusSettings)}.{nameof(CheckOrderStatusSettings.SerialNumber)}",
                 "");
             if (string.IsNullOrWhiteSpace(licCodeDb))
                 licCodeDb = "";
@@ -121,6 +123,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
                         {
                             var sup = d.Value;
                             sup = sup.AddYears(1);
+                            _trialPeriodEnd = sup;
                             if (sup.AddDays(2) < PluginLog.NopCommerceReleaseDate)
                             {
                                 ErrorMessage = "4:" + PluginLog.Folder;
@@ -203,6 +206,75 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
                 return true;
             else
                 return false;
+        }
+
+        /// <summary>
+        /// Gets the licence state
+        /// </summary>
+        public Task<LicenseStatus> GetLicenseStatusAsync()
+        {
+            if (IsExpired)
+                return Task.FromResult(LicenseStatus.Expired);
+            return Task.FromResult(IsRegisted ? LicenseStatus.Registered : LicenseStatus.Unregistered);
+        }
+
+        /// <summary>
+        /// Gets the store URL that the licence was checked for
+        /// </summary>
+        public Task<string> GetStoreUrlAsync()
+        {
+            return Task.FromResult(StoreUrl);
+        }
+
+        /// <summary>
+        /// Gets the end of the licence period, where a dated key gave one
+        /// </summary>
+        public DateTime? GetTrialPeriodEnd()
+        {
+            return _trialPeriodEnd;
+        }
+
+        /// <summary>
+        /// Gets the check's state as text for the debug log
+        /// </summary>
+        public string GetDebug()
+        {
+            return $"TestDataPlugin: IsRegisted={IsRegisted}, IsExpired={IsExpired}, StoreUrl={StoreUrl}, TrialPeriodEnd={_trialPeriodEnd:d}, Errors={string.Join("; ", GetErrors())}";
+        }
+
+        public bool HasErrors()
+        {
+            return GetErrors().Count > 0;
+        }
+
+        /// <summary>
+        /// Gets the check's error messages
+        /// </summary>
+        public IList<string> GetErrors()
+        {
+            return new[] { ErrorMessage, _renewError }.Where(e => !string.IsNullOrEmpty(e)).ToList();
+        }
+
+        /// <summary>
+        /// Renewing a trial needs the vendor's licence server, which does not exist here: the request is always refused
+        /// </summary>
+        public Task<bool> RenewTrialPeriodAsync()
+        {
+            _renewError = "The trial period was not extended: there is no licence server to renew it.";
+            return Task.FromResult(false);
+        }
+
+        /// <summary>
+        /// Gets the localized notice when the licence has expired or is not registered; empty when registered
+        /// </summary>
+        public async Task<string> GetMessageAboutLicenceAsync()
+        {
+            var localizationService = EngineContext.Current.Resolve<ILocalizationService>();
+            if (IsExpired)
+                return await localizationService.GetResourceAsync(CheckOrderStatusDefaults.LocalesLicenceHasExpiredMessage);
+            if (!IsRegisted)
+                return await localizationService.GetResourceAsync(CheckOrderStatusDefaults.LocalesLicenceNotRegistedMessage);
+            return "";
         }
 
     }

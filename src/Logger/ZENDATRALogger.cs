@@ -71,6 +71,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
                 }
 
 
+                Directory.CreateDirectory(Path.GetDirectoryName(_logFileFullPath));
                 using (var fs = new FileStream(_logFileFullPath, FileMode.Append, FileAccess.Write, FileShare.Read))
                 {
                     using (var sw = new StreamWriter(fs))

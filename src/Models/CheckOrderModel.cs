@@ -6,7 +6,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Models;
 /// <summary>
 /// Represents the check order model
 /// </summary>
-public record CheckOrderModel : BaseNopModel
+public partial record CheckOrderModel : BaseNopModel
 {
     #region Properties
 

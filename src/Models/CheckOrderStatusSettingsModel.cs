@@ -9,7 +9,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Models
     /// Settings screen model; each setting's _OverrideForStore flag records whether the value
     /// applies to the chosen store rather than to all stores.
     /// </summary>
-    public class CheckOrderStatusSettingsModel : BaseNopModel, ISettingsModel
+    public record CheckOrderStatusSettingsModel : BaseNopModel, ISettingsModel
     {
         public CheckOrderStatusSettingsModel()
         {

@@ -34,7 +34,7 @@ public static class MenuServiceExtensions
     private static async Task<MenuItem> GetMenuItemByUrlAsync(this IMenuService menuService, MenuType menuType,
         int storeId, int level)
     {
-        var url = await GetValidatedUrlAsync(storeId, "");
+        var url = await GetValidatedUrlAsync(storeId, "CheckOrderStatus");
         if (string.IsNullOrEmpty(url))
             return null;
         var menu = (await menuService.GetAllMenusAsync(menuType: menuType))
@@ -65,7 +65,7 @@ public static class MenuServiceExtensions
 
     private static async Task CreateMenuItemAsync(this IMenuService menuService, MenuType menuType, int storeId, int level)
     {
-        var url = await GetValidatedUrlAsync(storeId, "");
+        var url = await GetValidatedUrlAsync(storeId, "CheckOrderStatus");
         if (string.IsNullOrEmpty(url))
             return;
         var menu = (await menuService.GetAllMenusAsync(menuType: menuType))

@@ -92,7 +92,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
         {
             var result = new List<string>();
 
-            var fileName = _fileProvider.MapPath(PluginLog.Folder + "ZENDATRALog.log");
+            var fileName = _fileProvider.MapPath(PluginDefaults.PluginPath + "widgets.xml");
             try
             {
                 using (var reader = new XmlTextReader(fileName))

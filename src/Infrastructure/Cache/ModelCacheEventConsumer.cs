@@ -5,7 +5,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Infrastructure.Cache;
 /// <summary>
 /// Model cache event consumer
 /// </summary>
-public class ModelCacheEventConsumer
+public partial class ModelCacheEventConsumer
 {
     public const string THEMES_PATH = "MelveVo.Themes_Path-{0}-{1}";
 

@@ -58,5 +58,13 @@ public record ConfigureModel : BaseNopModel, ISettingsModel
     public string StoreUrl { get; set; }
     public bool IsRegisted { get; set; }
     public int MessageTemplateId { get; set; }
+    [NopResourceDisplayName("Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.LicenseStatus")]
+    public LicenseStatus LicenseStatus { get; set; }
+    [NopResourceDisplayName("Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.TrialPeriodEnd")]
+    public DateTime? TrialPeriodEnd { get; set; }
+    public int TopMenuItemId { get; set; }
+    public int FooterColumn1MenuItemId { get; set; }
+    public int FooterColumn2MenuItemId { get; set; }
+    public int FooterColumn3MenuItemId { get; set; }
     #endregion
 }
