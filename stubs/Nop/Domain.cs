@@ -50,7 +50,6 @@ namespace Nop.Core.Domain.Orders
     {
         Pending = 10,
         Processing = 20,
-        Complete = 30,
         Cancelled = 40
     }
 
@@ -71,8 +70,7 @@ namespace Nop.Core.Domain.Shipping
     public enum ShippingStatus
     {
         NotYetShipped = 20,
-        Shipped = 30,
-        Delivered = 40
+        Shipped = 30
     }
 
     public class Shipment : BaseEntity
