@@ -295,12 +295,13 @@ namespace Nop.Services.Messages
         private void Add(string type, string message, bool persist)
         {
             var context = _accessor.HttpContext;
-            IDictionary<object, object> items = context.Items;
-            var tempData = _tempDataFactory.GetTempData(context);
             if (persist)
+            {
+                var tempData = _tempDataFactory.GetTempData(context);
                 tempData[Key + type] = (tempData.TryGetValue(Key + type, out var kept) ? kept + "\n" : "") + message;
+            }
             else
-                items[Key + type] = (items.TryGetValue(Key + type, out var shown) ? shown + "\n" : "") + message;
+                context.Items[Key + type] = (context.Items.TryGetValue(Key + type, out var shown) ? shown + "\n" : "") + message;
         }
 
         public void SuccessNotification(string message, bool persistForTheNextRequest = true) => Add("success", message, persistForTheNextRequest);
