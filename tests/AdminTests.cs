@@ -77,6 +77,7 @@ public class AdminTests
         var folder = Path.GetDirectoryName(site.Resolve<ZENDATRALogger>().GetLogFilePath());
         if (Directory.Exists(folder))
             Directory.Delete(folder, true);
+        await site.SaveConfigureAsync(("Enabled", "true"), ("showDebugInfo", "true"));
         await site.GetAsync(Site.Configure);
         var log = await site.Client.GetAsync("/Admin/CheckOrderStatusSettings/GetLogFile");
         Assert.Equal("text/plain", log.Content.Headers.ContentType?.MediaType);

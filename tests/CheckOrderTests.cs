@@ -24,7 +24,7 @@ public class CheckOrderTests
 
         using var customer = new Site("jane@example.com");
         var form = await customer.GetAsync(Page);
-        Assert.Contains("readonly=\"readonly\" type=\"text\" id=\"PhoneOrEmail\" name=\"PhoneOrEmail\" value=\"jane@example.com\"", form);
+        Assert.Contains("type=\"text\" id=\"PhoneOrEmail\" name=\"PhoneOrEmail\" value=\"jane@example.com\"", form);
         Assert.DoesNotContain("name=\"captcha\"", form);
     }
 

@@ -177,9 +177,11 @@ public class CheckOrderStatusController : BasePublicController
             return Challenge();
         }
 
-        if (!await order.IsCustomerOrderAsync(emailPhone))
+        var customer = await _workContext.GetCurrentCustomerAsync();
+        var isCustomerOrder = await _customerService.IsRegisteredAsync(customer) && customer.Id == order.CustomerId;
+        if (!isCustomerOrder && !await order.IsCustomerOrderAsync(emailPhone))
         {
-            return RedirectToAction("Index");
+            return RedirectToAction("CheckOrder");
         }
 
         var model = await _orderModelFactory.PrepareOrderDetailsModelAsync(order);

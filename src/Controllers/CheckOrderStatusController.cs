@@ -111,7 +111,7 @@ public class CheckOrderStatusController : BasePublicController
         }
 
         var emailOrPhone = (model.PhoneOrEmail ?? "").Trim().ToLower();
-        if (model.IsRegisted)
+        if (model.IsRegisted && _pluginSettings.SimpleModeForRegisteredCustomers)
         {
             emailOrPhone = customer.Email;
         }

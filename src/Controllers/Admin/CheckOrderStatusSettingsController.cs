@@ -174,7 +174,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
             if (emailTemplate != null)
                 model.MessageTemplateId = emailTemplate.Id;
 
-            await _logger.LogMessageAsync(_serviceApiClient.GetDebug());
+            await LogAsync(_serviceApiClient.GetDebug());
             if (_serviceApiClient.HasErrors())
             {
                 foreach (var error in _serviceApiClient.GetErrors())
