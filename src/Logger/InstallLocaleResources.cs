@@ -26,7 +26,6 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Logger
             ["Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.IncludeInFooterColumn2"] = "Include in footer column 2",
             ["Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.IncludeInFooterColumn3"] = "Include in footer column 3",
             ["Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.ShowCaptcha"] = "Show captcha to guests",
-            ["Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.SimpleModeForRegisteredCustomers"] = "Simple mode for registered customers",
             ["Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.WidgetZones"] = "Widget zones",
             ["Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.SerialNumber"] = "Serial number",
             ["Admin.MelveVo.Plugin.Misc.CheckOrderStatus.Settings.showDebugInfo"] = "Show debug information",
