@@ -13,17 +13,17 @@ public static class CheckOrderStatusDefaults
     /// <summary>
     /// Gets the custom property key that marks the signed-in customer's own order
     /// </summary>
-    public static string ValueKeyProperties => "CheckOrderStatus.IsCustomerOrder";
+    public static string IsCustomerOrderPropertyKey => "CheckOrderStatus.IsCustomerOrder";
 
     /// <summary>
     /// Gets the value of the custom property that marks the signed-in customer's own order
     /// </summary>
-    public static string TrueValueKeyProperties => "true";
+    public static string IsCustomerOrderPropertyValue => "true";
 
     /// <summary>
     /// Gets the custom property key of a shipment's tracking URL
     /// </summary>
-    public static string TrackingValueKeyProperties => "CheckOrderStatus.TrackingUrl";
+    public static string TrackingUrlPropertyKey => "CheckOrderStatus.TrackingUrl";
 
     /// <summary>
     /// Gets the locale resource key of the message about an expired licence
@@ -38,7 +38,7 @@ public static class CheckOrderStatusDefaults
     /// <summary>
     /// Gets the path of the configuration page, relative to the store location
     /// </summary>
-    public static string ConfigurationRouteName => "Admin/CheckOrderStatusSettings/Configure";
+    public static string ConfigurationPagePath => "Admin/CheckOrderStatusSettings/Configure";
 
     /// <summary>
     /// Gets the system name and title of the admin menu node that holds the plugin's pages

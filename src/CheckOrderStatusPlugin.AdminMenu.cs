@@ -54,7 +54,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus
                 Title = await ls.GetResourceAsync(CheckOrderStatusDefaults.LocalesMenuTitle),
                 ControllerName = "",
                 ActionName = "",
-                Url = CheckOrderStatusDefaults.ConfigurationRouteName,
+                Url = CheckOrderStatusDefaults.ConfigurationPagePath,
                 Visible = true,
                 RouteValues = new RouteValueDictionary { { "area", null } },
                 SystemName = CheckOrderStatusDefaults.MenuName + ".Configure",

@@ -42,7 +42,7 @@ public partial class CheckOrderStatusPlugin : BasePlugin, IMiscPlugin, IWidgetPl
     /// </summary>
     public override string GetConfigurationPageUrl()
     {
-        return $"{_webHelper.GetStoreLocation()}{CheckOrderStatusDefaults.ConfigurationRouteName}";
+        return $"{_webHelper.GetStoreLocation()}{CheckOrderStatusDefaults.ConfigurationPagePath}";
     }
 
     #region IWidgetPlugin

@@ -158,7 +158,7 @@ public class CheckOrderStatusController : BasePublicController
         var orderModel = await _orderModelFactory.PrepareOrderDetailsModelAsync(order);
 
         if (order.CustomerId == customer.Id)
-            orderModel.CustomProperties.Add(CheckOrderStatusDefaults.ValueKeyProperties, CheckOrderStatusDefaults.TrueValueKeyProperties);
+            orderModel.CustomProperties.Add(CheckOrderStatusDefaults.IsCustomerOrderPropertyKey, CheckOrderStatusDefaults.IsCustomerOrderPropertyValue);
 
         foreach (var shipment in orderModel.Shipments)
         {
@@ -173,7 +173,7 @@ public class CheckOrderStatusController : BasePublicController
 
             var trackingUrl = await shipmentTracker.GetUrlAsync(tmpShipment.TrackingNumber, tmpShipment);
             if (!string.IsNullOrWhiteSpace(trackingUrl))
-                shipment.CustomProperties.Add(CheckOrderStatusDefaults.TrackingValueKeyProperties, trackingUrl);
+                shipment.CustomProperties.Add(CheckOrderStatusDefaults.TrackingUrlPropertyKey, trackingUrl);
         }
 
         var viewPath = await ResolveViewPathHelper.GetViewPathAsync(CheckOrderStatusDefaults.BaseViewPath + "OrderDetails.cshtml");

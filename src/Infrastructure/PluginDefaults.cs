@@ -13,15 +13,15 @@ public static class PluginDefaults
     /// <summary>
     /// Gets the name of the configuration view
     /// </summary>
-    public static string ConfigurationPath => "Configure";
+    public static string ConfigurationViewName => "Configure";
 
     /// <summary>
     /// Gets the name of the plugin's message template
     /// </summary>
-    public static string SystemName => "zendatra.check-order-status.plugin.message";
+    public static string MessageTemplateName => "zendatra.check-order-status.plugin.message";
 
     /// <summary>
     /// Gets the name of the settings controller that the admin pages redirect to
     /// </summary>
-    public static string PluginSystemName => "CheckOrderStatusSettings";
+    public static string ConfigurationControllerName => "CheckOrderStatusSettings";
 }

@@ -33,7 +33,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
         private readonly IMenuService _menuService;
         private readonly ILocalizationService _localizationService;
         private readonly INotificationService _notificationService;
-        private readonly IMessageTemplateService _messageTemplateservice;
+        private readonly IMessageTemplateService _messageTemplateService;
         private readonly IStoreContext _storeContext;
         private readonly INopFileProvider _fileProvider;
         private readonly TestDataPlugin _serviceApiClient;
@@ -60,7 +60,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
             _menuService = menuService;
             _localizationService = localizationService;
             _notificationService = notificationService;
-            _messageTemplateservice = messageTemplateService;
+            _messageTemplateService = messageTemplateService;
             _storeContext = storeContext;
             _fileProvider = fileProvider;
             _serviceApiClient = vsn;
@@ -88,7 +88,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
         {
             return $"{PluginDefaults.PluginPath}Views/{name}.cshtml";
         }
-        private async Task<IList<string>> GetLogAsync()
+        private async Task<IList<string>> GetWidgetZonesAsync()
         {
             var result = new List<string>();
 
@@ -167,10 +167,10 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
             model.IncludeInFooterColumn3 = model.FooterColumn3MenuItemId != 0;
 
             //prepare available widget zones
-            foreach (var widgetZone in (await GetLogAsync()))
+            foreach (var widgetZone in (await GetWidgetZonesAsync()))
                 model.AvailableWidgetZones.Add(widgetZone);
 
-            var emailTemplate = (await _messageTemplateservice.GetMessageTemplatesByNameAsync(PluginDefaults.SystemName, 0))?.FirstOrDefault();
+            var emailTemplate = (await _messageTemplateService.GetMessageTemplatesByNameAsync(PluginDefaults.MessageTemplateName, 0))?.FirstOrDefault();
             if (emailTemplate != null)
                 model.MessageTemplateId = emailTemplate.Id;
 
@@ -182,7 +182,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
             }
             await ShowMessageAboutLicenceAsync();
 
-            return View(GetView(PluginDefaults.ConfigurationPath), model);
+            return View(GetView(PluginDefaults.ConfigurationViewName), model);
         }
 
         [HttpPost]
@@ -266,7 +266,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
         public IActionResult ClearLogFile()
         {
             _logger.ClearLogFile();
-            return RedirectToAction("Configure", $"{PluginDefaults.PluginSystemName}", new { area = AreaNames.ADMIN });
+            return RedirectToAction("Configure", PluginDefaults.ConfigurationControllerName, new { area = AreaNames.ADMIN });
         }
 
         [CheckPermission(StandardPermission.Configuration.MANAGE_SETTINGS)]
@@ -276,7 +276,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
             if (fileBytes is not null)
                 return File(fileBytes, MimeTypes.TextPlain, _fileProvider.GetFileName(_logger.GetLogFilePath()));
 
-            return RedirectToAction("Configure", $"{PluginDefaults.PluginSystemName}", new { area = AreaNames.ADMIN });
+            return RedirectToAction("Configure", PluginDefaults.ConfigurationControllerName, new { area = AreaNames.ADMIN });
         }
 
         [CheckPermission(StandardPermission.Configuration.MANAGE_SETTINGS)]
@@ -297,7 +297,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
                 SuccessNotification("Successful!");
             }
 
-            return RedirectToAction("Configure", $"{PluginDefaults.PluginSystemName}", new { area = AreaNames.ADMIN });
+            return RedirectToAction("Configure", PluginDefaults.ConfigurationControllerName, new { area = AreaNames.ADMIN });
         }
 
         private async Task ShowMessageAboutLicenceAsync()
