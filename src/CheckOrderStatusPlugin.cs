@@ -94,7 +94,7 @@ public partial class CheckOrderStatusPlugin : BasePlugin, IMiscPlugin, IWidgetPl
     public override async Task InstallAsync()
     {
         await Logger.InstallLocaleResources.InstallAsync();
-        var settings1 = new CheckOrderStatusSettings
+        var settings = new CheckOrderStatusSettings
         {
             Enabled = true,
             ShowCaptcha = true,
@@ -105,7 +105,7 @@ public partial class CheckOrderStatusPlugin : BasePlugin, IMiscPlugin, IWidgetPl
         };
         var settingService = EngineContext.Current.Resolve<ISettingService>();
 
-        await settingService.SaveSettingAsync(settings1);
+        await settingService.SaveSettingAsync(settings);
 
         //WidgetSettings
         var widgetSettings = EngineContext.Current.Resolve<Nop.Core.Domain.Cms.WidgetSettings>();

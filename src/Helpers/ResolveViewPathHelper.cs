@@ -47,7 +47,7 @@ public class ResolveViewPathHelper
             //replace-themes-to-show-a-specific-page-if-one-exists
             if (!fileProvider.FileExists(fileProvider.MapPath(resultViewpath)))
             {
-                resultViewpath = PluginLog.ThemePath + $"{file}";
+                resultViewpath = PluginLog.ThemePath + file;
                 if (!fileProvider.FileExists(fileProvider.MapPath(resultViewpath)))
                 {
                     resultViewpath = PluginLog.Folder + $"/Themes/{currentThemeName}/Views/{file}";

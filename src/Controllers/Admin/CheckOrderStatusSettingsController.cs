@@ -74,7 +74,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
         {
             if (!_debug)
                 return;
-            await _logger.LogMessageAsync($"{message}");
+            await _logger.LogMessageAsync(message);
         }
         private void ErrorNotification(string message, bool? persistForTheNextRequest = null)
         {
@@ -86,7 +86,7 @@ namespace MelveVo.Plugin.Misc.CheckOrderStatus.Controllers.Admin
         }
         private string GetView(string name)
         {
-            return $"{PluginDefaults.PluginPath}Views/{name}.cshtml";
+            return $"{PluginLog.ThemePath}{name}.cshtml";
         }
         private async Task<IList<string>> GetWidgetZonesAsync()
         {

@@ -9,5 +9,5 @@ public partial class ModelCacheEventConsumer
 {
     public const string THEMES_PATH = "MelveVo.Themes_Path-{0}-{1}";
 
-    public static CacheKey THEMES_PATH_CacheKey => new CacheKey("MelveVo.Themes_Path-{0}-{1}");
+    public static CacheKey THEMES_PATH_CacheKey => new CacheKey(THEMES_PATH);
 }
